@@ -1,0 +1,12 @@
+using System;
+using System.Runtime.InteropServices;
+
+public class MemoryManagement
+{
+    /// <summary>
+    /// Returns nonzero on success. SetLastError keeps the Win32 error for
+    /// Marshal.GetLastWin32Error.
+    /// </summary>
+    [DllImport("kernel32.dll", EntryPoint = "SetProcessWorkingSetSize", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
+    private static extern int SetProcessWorkingSetSize(IntPtr process, int minimumWorkingSetSize, int maximumWorkingSetSize);
+}
