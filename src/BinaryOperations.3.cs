@@ -7,7 +7,7 @@ public partial class BinaryOperations
     private sealed partial class PointerNode : SizedValue
     {
         /// <summary>
-        /// Nulls are rejected up front. If uh is a value type, the whole object is marshalled as a
+        /// Nulls are rejected up front. If TargetType is a value type, the whole object is marshalled as a
         /// structure and the switch is skipped. Otherwise only the primitive type codes below are
         /// written, and anything else throws ArgumentException.
         /// </summary>
@@ -17,58 +17,58 @@ public partial class BinaryOperations
             {
                 throw new ArgumentException();
             }
-            if (uh.IsValueType)
+            if (TargetType.IsValueType)
             {
-                // Passing false means whatever is already at ug is overwritten without first being
+                // Passing false means whatever is already at Address is overwritten without first being
                 // released.
-                Marshal.StructureToPtr(e, ug, false);
+                Marshal.StructureToPtr(e, Address, false);
                 return;
             }
             switch (Type.GetTypeCode(e.GetType()))
             {
                 // A char is written as 16 bits, the same width ReadChar reads back.
                 case TypeCode.Char:
-                    Marshal.WriteInt16(ug, Convert.ToChar(e));
+                    Marshal.WriteInt16(Address, Convert.ToChar(e));
                     return;
                 case TypeCode.SByte:
-                    Marshal.WriteByte(ug, (byte)Convert.ToSByte(e));
+                    Marshal.WriteByte(Address, (byte)Convert.ToSByte(e));
                     return;
                 case TypeCode.Byte:
-                    Marshal.WriteByte(ug, Convert.ToByte(e));
+                    Marshal.WriteByte(Address, Convert.ToByte(e));
                     return;
                 case TypeCode.Int16:
-                    Marshal.WriteInt16(ug, Convert.ToInt16(e));
+                    Marshal.WriteInt16(Address, Convert.ToInt16(e));
                     return;
                 // Unsigned values are cast to the signed type of the same width, so the bits are
                 // unchanged. For example, ushort 65535 is stored as short -1, which is the same
                 // bytes 0xFFFF.
                 case TypeCode.UInt16:
-                    Marshal.WriteInt16(ug, (short)Convert.ToUInt16(e));
+                    Marshal.WriteInt16(Address, (short)Convert.ToUInt16(e));
                     return;
                 case TypeCode.Int32:
-                    Marshal.WriteInt32(ug, Convert.ToInt32(e));
+                    Marshal.WriteInt32(Address, Convert.ToInt32(e));
                     return;
                 case TypeCode.UInt32:
-                    Marshal.WriteInt32(ug, (int)Convert.ToUInt32(e));
+                    Marshal.WriteInt32(Address, (int)Convert.ToUInt32(e));
                     return;
                 case TypeCode.Int64:
-                    Marshal.WriteInt64(ug, Convert.ToInt64(e));
+                    Marshal.WriteInt64(Address, Convert.ToInt64(e));
                     return;
                 case TypeCode.UInt64:
-                    Marshal.WriteInt64(ug, (long)Convert.ToUInt64(e));
+                    Marshal.WriteInt64(Address, (long)Convert.ToUInt64(e));
                     return;
                 // Floats are stored bit for bit, not converted numerically. For example, 1.0f is
                 // written as the int 0x3F800000.
                 case TypeCode.Single:
                     {
                         byte[] bytes = BitConverter.GetBytes(Convert.ToSingle(e));
-                        Marshal.WriteInt32(ug, BitConverter.ToInt32(bytes, 0));
+                        Marshal.WriteInt32(Address, BitConverter.ToInt32(bytes, 0));
                         return;
                     }
                 case TypeCode.Double:
                     {
                         byte[] bytes = BitConverter.GetBytes(Convert.ToDouble(e));
-                        Marshal.WriteInt64(ug, BitConverter.ToInt64(bytes, 0));
+                        Marshal.WriteInt64(Address, BitConverter.ToInt64(bytes, 0));
                         return;
                     }
                 default:
@@ -82,58 +82,58 @@ public partial class BinaryOperations
         /// </summary>
         public override sbyte ReadSByte()
         {
-            return (sbyte)Marshal.ReadByte(this.ug);
+            return (sbyte)Marshal.ReadByte(Address);
         }
 
         public override short ReadInt16()
         {
-            return Marshal.ReadInt16(this.ug);
+            return Marshal.ReadInt16(Address);
         }
 
         public override int ReadInt32()
         {
-            return Marshal.ReadInt32(this.ug);
+            return Marshal.ReadInt32(Address);
         }
 
         public override long ReadInt64()
         {
-            return Marshal.ReadInt64(this.ug);
+            return Marshal.ReadInt64(Address);
         }
 
         public override char ReadChar()
         {
-            return (char)Marshal.ReadInt16(this.ug);
+            return (char)Marshal.ReadInt16(Address);
         }
 
         public override byte ReadByte()
         {
-            return Marshal.ReadByte(this.ug);
+            return Marshal.ReadByte(Address);
         }
 
         public override ushort ReadUInt16()
         {
-            return (ushort)Marshal.ReadInt16(this.ug);
+            return (ushort)Marshal.ReadInt16(Address);
         }
 
         public override uint ReadUInt32()
         {
-            return (uint)Marshal.ReadInt32(this.ug);
+            return (uint)Marshal.ReadInt32(Address);
         }
 
         public override ulong ReadUInt64()
         {
-            return (ulong)Marshal.ReadInt64(this.ug);
+            return (ulong)Marshal.ReadInt64(Address);
         }
 
         public override float ReadSingle()
         {
-            byte[] bytes = BitConverter.GetBytes(Marshal.ReadInt32(this.ug));
+            byte[] bytes = BitConverter.GetBytes(Marshal.ReadInt32(Address));
             return BitConverter.ToSingle(bytes, 0);
         }
 
         public override double ReadDouble()
         {
-            byte[] bytes = BitConverter.GetBytes(Marshal.ReadInt64(this.ug));
+            byte[] bytes = BitConverter.GetBytes(Marshal.ReadInt64(Address));
             return BitConverter.ToDouble(bytes, 0);
         }
 
@@ -146,11 +146,11 @@ public partial class BinaryOperations
             long value;
             if (IntPtr.Size == 4)
             {
-                value = Marshal.ReadInt32(this.ug);
+                value = Marshal.ReadInt32(Address);
             }
             else
             {
-                value = Marshal.ReadInt64(this.ug);
+                value = Marshal.ReadInt64(Address);
             }
             return new IntPtr(value);
         }
@@ -162,11 +162,11 @@ public partial class BinaryOperations
             {
                 // The uint cast zero-extends the value, so 0xFFFFFFFF stays 4294967295 instead of
                 // becoming -1.
-                value = (uint)Marshal.ReadInt32(this.ug);
+                value = (uint)Marshal.ReadInt32(Address);
             }
             else
             {
-                value = Marshal.ReadInt64(this.ug);
+                value = Marshal.ReadInt64(Address);
             }
             return new UIntPtr((ulong)value);
         }
