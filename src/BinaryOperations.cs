@@ -125,7 +125,7 @@ public partial class BinaryOperations
             {
                 float leftValue = (isUnsigned ? left.Normalize() : left).ToSingle();
                 float rightValue = (isUnsigned ? right.Normalize() : right).ToSingle();
-                return new DoubleValue(leftValue * rightValue);
+                return new SingleValue(leftValue * rightValue);
             }
 
             case TypeCode.Double:
@@ -175,7 +175,7 @@ public partial class BinaryOperations
 
     private Operand Remainder(Operand left, Operand right, bool isUnsigned)
     {
-        switch (left.GetTypeCode())
+        switch (GetBinaryResultType(left, right))
         {
             case TypeCode.Int32:
                 if (isUnsigned)
@@ -186,6 +186,20 @@ public partial class BinaryOperations
                 if (isUnsigned)
                     return new Int64Value(unchecked((long)(left.ToUInt64() % right.ToUInt64())));
                 return new Int64Value(left.ToInt642() % right.ToInt642());
+
+            case TypeCode.Single:
+            {
+                float leftValue = (isUnsigned ? left.Normalize() : left).ToSingle();
+                float rightValue = (isUnsigned ? right.Normalize() : right).ToSingle();
+                return new SingleValue(leftValue % rightValue);
+            }
+
+            case TypeCode.Double:
+            {
+                double leftValue = (isUnsigned ? left.Normalize() : left).ToDouble();
+                double rightValue = (isUnsigned ? right.Normalize() : right).ToDouble();
+                return new DoubleValue(leftValue % rightValue);
+            }
 
             default:
                 throw new InvalidOperationException();

@@ -123,7 +123,7 @@ internal static class Kernel32
     public static extern bool IsDebuggerPresent();
 
     [DllImport("kernel32", CallingConvention = CallingConvention.StdCall, EntryPoint = "CheckRemoteDebuggerPresent")]
-    public static extern bool CheckRemoteDebuggerPresent();
+    public static extern bool CheckRemoteDebuggerPresent(IntPtr p0, out bool p1);
 
     [DllImport("kernel32", CallingConvention = CallingConvention.StdCall, EntryPoint = "EnumSystemFirmwareTables", SetLastError = true)]
     public static extern uint EnumSystemFirmwareTables(uint p0, IntPtr p1, uint p2);
