@@ -52,8 +52,8 @@ public partial class BinaryOperations
 		public abstract bool ToBoolean();
 		public abstract sbyte ToSByte();
 		public abstract short ToInt16();
-		public abstract int ToInt322();
-		public abstract long ToInt642();
+		public abstract int ToInt32();
+		public abstract long ToInt64();
 		public abstract byte ToByte();
 		public abstract ushort ToUInt16();
 		public abstract uint ToUInt32();
@@ -63,8 +63,8 @@ public partial class BinaryOperations
 		public abstract IntPtr ToNativeInt();
 		public abstract UIntPtr ToNativeUInt();
 		public abstract unsafe void* ToPointer();
-		public abstract object ChangeType(Type what, bool isUnsigned);
-		public abstract void WriteValue(object e);
+		public abstract object ChangeType(Type type, bool isUnsigned);
+		public abstract void WriteValue(object value);
 		public abstract sbyte ReadSByte();
 		public abstract short ReadInt16();
 		public abstract int ReadInt32();
@@ -91,8 +91,8 @@ public partial class BinaryOperations
 		public override bool ToBoolean() => throw new InvalidOperationException();
 		public override sbyte ToSByte() => throw new InvalidOperationException();
 		public override short ToInt16() => throw new InvalidOperationException();
-		public override int ToInt322() => throw new InvalidOperationException();
-		public override long ToInt642() => throw new InvalidOperationException();
+		public override int ToInt32() => throw new InvalidOperationException();
+		public override long ToInt64() => throw new InvalidOperationException();
 		public override byte ToByte() => throw new InvalidOperationException();
 		public override ushort ToUInt16() => throw new InvalidOperationException();
 		public override uint ToUInt32() => throw new InvalidOperationException();
@@ -102,8 +102,8 @@ public partial class BinaryOperations
 		public override IntPtr ToNativeInt() => throw new InvalidOperationException();
 		public override UIntPtr ToNativeUInt() => throw new InvalidOperationException();
 		public override unsafe void* ToPointer() => throw new InvalidOperationException();
-		public override object ChangeType(Type what, bool isUnsigned) => throw new InvalidOperationException();
-		public override void WriteValue(object e) => throw new InvalidOperationException();
+		public override object ChangeType(Type type, bool isUnsigned) => throw new InvalidOperationException();
+		public override void WriteValue(object value) => throw new InvalidOperationException();
 		public override sbyte ReadSByte() => throw new InvalidOperationException();
 		public override short ReadInt16() => throw new InvalidOperationException();
 		public override int ReadInt32() => throw new InvalidOperationException();
@@ -131,25 +131,25 @@ public partial class BinaryOperations
 		public override bool ToBoolean() => Real != 0;
 		public override sbyte ToSByte() => unchecked((sbyte)Whole);
 		public override short ToInt16() => unchecked((short)Whole);
-		public override int ToInt322() => unchecked((int)Whole);
-		public override long ToInt642() => Whole;
+		public override int ToInt32() => unchecked((int)Whole);
+		public override long ToInt64() => Whole;
 		public override byte ToByte() => unchecked((byte)Whole);
 		public override ushort ToUInt16() => unchecked((ushort)Whole);
 		public override uint ToUInt32() => unchecked((uint)Whole);
 		public override ulong ToUInt64() => unchecked((ulong)Whole);
 		public override float ToSingle() => (float)Real;
 		public override double ToDouble() => Real;
-		public override IntPtr ToNativeInt() => new IntPtr(IntPtr.Size == 4 ? ToInt322() : ToInt642());
+		public override IntPtr ToNativeInt() => new IntPtr(IntPtr.Size == 4 ? ToInt32() : ToInt64());
 		public override UIntPtr ToNativeUInt() => new UIntPtr(IntPtr.Size == 4 ? ToUInt32() : ToUInt64());
 		public override unsafe void* ToPointer() => ToNativeInt().ToPointer();
 
 		/// <summary>
-		/// The value as the primitive type <paramref name="what"/>; isUnsigned reads it as unsigned
+		/// The value as the primitive type <paramref name="type"/>; isUnsigned reads it as unsigned
 		/// where that changes the result, on the way to a float.
 		/// </summary>
-		public override object ChangeType(Type what, bool isUnsigned)
+		public override object ChangeType(Type type, bool isUnsigned)
 		{
-			switch (Type.GetTypeCode(what))
+			switch (Type.GetTypeCode(type))
 			{
 				case TypeCode.Boolean: return ToBoolean();
 				case TypeCode.Char: return (char)ToUInt16();
@@ -157,16 +157,16 @@ public partial class BinaryOperations
 				case TypeCode.Byte: return ToByte();
 				case TypeCode.Int16: return ToInt16();
 				case TypeCode.UInt16: return ToUInt16();
-				case TypeCode.Int32: return ToInt322();
+				case TypeCode.Int32: return ToInt32();
 				case TypeCode.UInt32: return ToUInt32();
-				case TypeCode.Int64: return ToInt642();
+				case TypeCode.Int64: return ToInt64();
 				case TypeCode.UInt64: return ToUInt64();
 				case TypeCode.Single: return (isUnsigned ? Normalize() : this).ToSingle();
 				case TypeCode.Double: return (isUnsigned ? Normalize() : this).ToDouble();
 			}
-			if (what == typeof(IntPtr))
+			if (type == typeof(IntPtr))
 				return ToNativeInt();
-			if (what == typeof(UIntPtr))
+			if (type == typeof(UIntPtr))
 				return ToNativeUInt();
 			throw new InvalidCastException();
 		}

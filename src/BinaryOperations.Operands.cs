@@ -250,14 +250,14 @@ public partial class BinaryOperations
 			return Inner.ToInt16();
 		}
 
-		override public int ToInt322()
+		override public int ToInt32()
 		{
-			return Inner.ToInt322();
+			return Inner.ToInt32();
 		}
 
-		override public long ToInt642()
+		override public long ToInt64()
 		{
-			return Inner.ToInt642();
+			return Inner.ToInt64();
 		}
 
 		override public byte ToByte()
@@ -305,9 +305,9 @@ public partial class BinaryOperations
 			return Address.ToPointer();
 		}
 
-		override public object ChangeType(Type what, bool value)
+		override public object ChangeType(Type type, bool isUnsigned)
 		{
-			return Inner.ChangeType(what, value);
+			return Inner.ChangeType(type, isUnsigned);
 		}
 	}
 
@@ -375,14 +375,14 @@ public partial class BinaryOperations
 			return Inner.ToInt16();
 		}
 
-		override public int ToInt322()
+		override public int ToInt32()
 		{
-			return Inner.ToInt322();
+			return Inner.ToInt32();
 		}
 
-		override public long ToInt642()
+		override public long ToInt64()
 		{
-			return Inner.ToInt642();
+			return Inner.ToInt64();
 		}
 
 		override public byte ToByte()
@@ -430,9 +430,9 @@ public partial class BinaryOperations
 			return Address.ToPointer();
 		}
 
-		override public object ChangeType(Type what, bool value)
+		override public object ChangeType(Type type, bool isUnsigned)
 		{
-			return Inner.ChangeType(what, value);
+			return Inner.ChangeType(type, isUnsigned);
 		}
 	}
 
@@ -518,9 +518,9 @@ public partial class BinaryOperations
 			return Underlying.ToUInt16();
 		}
 
-		override public int ToInt322()
+		override public int ToInt32()
 		{
-			return Underlying.ToInt322();
+			return Underlying.ToInt32();
 		}
 
 		override public uint ToUInt32()
@@ -528,9 +528,9 @@ public partial class BinaryOperations
 			return Underlying.ToUInt32();
 		}
 
-		override public long ToInt642()
+		override public long ToInt64()
 		{
-			return Underlying.ToInt642();
+			return Underlying.ToInt64();
 		}
 
 		override public ulong ToUInt64()
@@ -552,9 +552,9 @@ public partial class BinaryOperations
 		{
 			if (IntPtr.Size == 4)
 			{
-				return new IntPtr(ToInt322());
+				return new IntPtr(ToInt32());
 			}
-			return new IntPtr(ToInt642());
+			return new IntPtr(ToInt64());
 		}
 
 		override public UIntPtr ToNativeUInt()
@@ -571,9 +571,9 @@ public partial class BinaryOperations
 			return new UIntPtr(value);
 		}
 
-		override public object ChangeType(Type what, bool value)
+		override public object ChangeType(Type type, bool isUnsigned)
 		{
-			return Underlying.ChangeType(what, value);
+			return Underlying.ChangeType(type, isUnsigned);
 		}
 	}
 

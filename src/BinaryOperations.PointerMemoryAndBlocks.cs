@@ -11,9 +11,9 @@ public partial class BinaryOperations
         /// structure and the switch is skipped. Otherwise only the primitive type codes below are
         /// written, and anything else throws ArgumentException.
         /// </summary>
-        public override void WriteValue(object e)
+        public override void WriteValue(object value)
         {
-            if (e == null)
+            if (value == null)
             {
                 throw new ArgumentException();
             }
@@ -21,53 +21,53 @@ public partial class BinaryOperations
             {
                 // Passing false means whatever is already at Address is overwritten without first being
                 // released.
-                Marshal.StructureToPtr(e, Address, false);
+                Marshal.StructureToPtr(value, Address, false);
                 return;
             }
-            switch (Type.GetTypeCode(e.GetType()))
+            switch (Type.GetTypeCode(value.GetType()))
             {
                 // A char is written as 16 bits, the same width ReadChar reads back.
                 case TypeCode.Char:
-                    Marshal.WriteInt16(Address, Convert.ToChar(e));
+                    Marshal.WriteInt16(Address, Convert.ToChar(value));
                     return;
                 case TypeCode.SByte:
-                    Marshal.WriteByte(Address, (byte)Convert.ToSByte(e));
+                    Marshal.WriteByte(Address, (byte)Convert.ToSByte(value));
                     return;
                 case TypeCode.Byte:
-                    Marshal.WriteByte(Address, Convert.ToByte(e));
+                    Marshal.WriteByte(Address, Convert.ToByte(value));
                     return;
                 case TypeCode.Int16:
-                    Marshal.WriteInt16(Address, Convert.ToInt16(e));
+                    Marshal.WriteInt16(Address, Convert.ToInt16(value));
                     return;
                 // Unsigned values are cast to the signed type of the same width, so the bits are
                 // unchanged. For example, ushort 65535 is stored as short -1, which is the same
                 // bytes 0xFFFF.
                 case TypeCode.UInt16:
-                    Marshal.WriteInt16(Address, (short)Convert.ToUInt16(e));
+                    Marshal.WriteInt16(Address, (short)Convert.ToUInt16(value));
                     return;
                 case TypeCode.Int32:
-                    Marshal.WriteInt32(Address, Convert.ToInt32(e));
+                    Marshal.WriteInt32(Address, Convert.ToInt32(value));
                     return;
                 case TypeCode.UInt32:
-                    Marshal.WriteInt32(Address, (int)Convert.ToUInt32(e));
+                    Marshal.WriteInt32(Address, (int)Convert.ToUInt32(value));
                     return;
                 case TypeCode.Int64:
-                    Marshal.WriteInt64(Address, Convert.ToInt64(e));
+                    Marshal.WriteInt64(Address, Convert.ToInt64(value));
                     return;
                 case TypeCode.UInt64:
-                    Marshal.WriteInt64(Address, (long)Convert.ToUInt64(e));
+                    Marshal.WriteInt64(Address, (long)Convert.ToUInt64(value));
                     return;
                 // Floats are stored bit for bit, not converted numerically. For example, 1.0f is
                 // written as the int 0x3F800000.
                 case TypeCode.Single:
                     {
-                        byte[] bytes = BitConverter.GetBytes(Convert.ToSingle(e));
+                        byte[] bytes = BitConverter.GetBytes(Convert.ToSingle(value));
                         Marshal.WriteInt32(Address, BitConverter.ToInt32(bytes, 0));
                         return;
                     }
                 case TypeCode.Double:
                     {
-                        byte[] bytes = BitConverter.GetBytes(Convert.ToDouble(e));
+                        byte[] bytes = BitConverter.GetBytes(Convert.ToDouble(value));
                         Marshal.WriteInt64(Address, BitConverter.ToInt64(bytes, 0));
                         return;
                     }

@@ -22,8 +22,8 @@ public partial class BinaryOperations
                 }
                 else
                 {
-                    int leftValue = left.ToInt322();
-                    int rightValue = right.ToInt322();
+                    int leftValue = left.ToInt32();
+                    int rightValue = right.ToInt32();
                     difference = checkOverflow ? checked(leftValue - rightValue) : unchecked(leftValue - rightValue);
                 }
 
@@ -46,8 +46,8 @@ public partial class BinaryOperations
                 }
                 else
                 {
-                    long leftValue = left.ToInt642();
-                    long rightValue = right.ToInt642();
+                    long leftValue = left.ToInt64();
+                    long rightValue = right.ToInt64();
                     difference = checkOverflow ? checked(leftValue - rightValue) : unchecked(leftValue - rightValue);
                 }
 
@@ -96,8 +96,8 @@ public partial class BinaryOperations
                 }
                 else
                 {
-                    int leftValue = left.ToInt322();
-                    int rightValue = right.ToInt322();
+                    int leftValue = left.ToInt32();
+                    int rightValue = right.ToInt32();
                     product = checkOverflow ? checked(leftValue * rightValue) : unchecked(leftValue * rightValue);
                 }
                 return new Int32Value(product);
@@ -114,8 +114,8 @@ public partial class BinaryOperations
                 }
                 else
                 {
-                    long leftValue = left.ToInt642();
-                    long rightValue = right.ToInt642();
+                    long leftValue = left.ToInt64();
+                    long rightValue = right.ToInt64();
                     product = checkOverflow ? checked(leftValue * rightValue) : unchecked(leftValue * rightValue);
                 }
                 return new Int64Value(product);
@@ -147,12 +147,12 @@ public partial class BinaryOperations
             case TypeCode.Int32:
                 if (isUnsigned)
                     return new Int32Value(unchecked((int)(left.ToUInt32() / right.ToUInt32())));
-                return new Int32Value(left.ToInt322() / right.ToInt322());
+                return new Int32Value(left.ToInt32() / right.ToInt32());
 
             case TypeCode.Int64:
                 if (isUnsigned)
                     return new Int64Value(unchecked((long)(left.ToUInt64() / right.ToUInt64())));
-                return new Int64Value(left.ToInt642() / right.ToInt642());
+                return new Int64Value(left.ToInt64() / right.ToInt64());
 
             case TypeCode.Single:
             {
@@ -180,12 +180,12 @@ public partial class BinaryOperations
             case TypeCode.Int32:
                 if (isUnsigned)
                     return new Int32Value(unchecked((int)(left.ToUInt32() % right.ToUInt32())));
-                return new Int32Value(left.ToInt322() % right.ToInt322());
+                return new Int32Value(left.ToInt32() % right.ToInt32());
 
             case TypeCode.Int64:
                 if (isUnsigned)
                     return new Int64Value(unchecked((long)(left.ToUInt64() % right.ToUInt64())));
-                return new Int64Value(left.ToInt642() % right.ToInt642());
+                return new Int64Value(left.ToInt64() % right.ToInt64());
 
             case TypeCode.Single:
             {

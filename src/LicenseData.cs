@@ -11,14 +11,14 @@ public class LicenseData
         /// Wrapping a raw pointer in System.Reflection.Pointer lets it pass through object-typed
         /// slots such as reflection arguments.
         /// </summary>
-        public unsafe static object BoxPointer(void* e)
+        public unsafe static object BoxPointer(void* pointer)
         {
-            return Pointer.Box(e, typeof(void*));
+            return Pointer.Box(pointer, typeof(void*));
         }
 
-        public unsafe static void* UnboxPointer(object e)
+        public unsafe static void* UnboxPointer(object boxed)
         {
-            return Pointer.Unbox(e);
+            return Pointer.Unbox(boxed);
         }
     }
 
