@@ -54,7 +54,7 @@ public partial class BinaryOperations
 
 		override public Operand Clone()
 		{
-			return new CastNode(this.First, Second);
+			return new CastNode(First, Second);
 		}
 
 		override public object GetValue()
@@ -127,23 +127,15 @@ public partial class BinaryOperations
 
 		override public UIntPtr ToNativeUInt()
 		{
-			Type returnType = typeof(UIntPtr);
-			Type[] types = new Type[2];
-			types[0] = ArrayObject.GetType();
-			types[1] = typeof(int);
-			Type owner = typeof(BinaryOperations);
-			DynamicMethod getter = new DynamicMethod("", returnType, types, owner.Module, true);
+			Type[] types = new Type[] { ArrayObject.GetType(), typeof(int) };
+			DynamicMethod getter = new DynamicMethod("", typeof(UIntPtr), types, typeof(BinaryOperations).Module, true);
 			ILGenerator ilgenerator = getter.GetILGenerator();
 			ilgenerator.Emit(OpCodes.Ldarg, 0);
 			ilgenerator.Emit(OpCodes.Ldarg, 1);
 			ilgenerator.Emit(OpCodes.Ldelema, ArrayObject.GetType().GetElementType());
 			ilgenerator.Emit(OpCodes.Conv_U);
 			ilgenerator.Emit(OpCodes.Ret);
-			object[] array = new object[2];
-			array[0] = ArrayObject;
-			array[1] = Index;
-			object obj = getter.Invoke(null, array);
-			return (UIntPtr)obj;
+			return (UIntPtr)getter.Invoke(null, new object[] { ArrayObject, Index });
 		}
 	}
 
@@ -173,16 +165,12 @@ public partial class BinaryOperations
 
 		override public bool ToBoolean()
 		{
-			MethodBase what = Method;
-			return what != null;
+			return Method != null;
 		}
 
 		override public IntPtr ToNativeInt()
 		{
-			RuntimeMethodHandle handle = default(RuntimeMethodHandle);
-			MethodBase what = Method;
-			handle = what.MethodHandle;
-			return handle.GetFunctionPointer();
+			return Method.MethodHandle.GetFunctionPointer();
 		}
 	}
 
@@ -199,11 +187,9 @@ public partial class BinaryOperations
 
 		private static Operand WrapIntPtr(IntPtr value)
 		{
-			int size = IntPtr.Size;
-			if (size == 4)
+			if (IntPtr.Size == 4)
 			{
-				int num2 = value.ToInt32();
-				return new Int32Value(num2);
+				return new Int32Value(value.ToInt32());
 			}
 			return new Int64Value(value.ToInt64());
 		}
@@ -236,8 +222,7 @@ public partial class BinaryOperations
 
 		override public bool ToBoolean()
 		{
-			IntPtr what = Address;
-			return what != IntPtr.Zero;
+			return Address != IntPtr.Zero;
 		}
 
 		override public sbyte ToSByte()
@@ -326,8 +311,7 @@ public partial class BinaryOperations
 		{
 			if (IntPtr.Size == 4)
 			{
-				uint num2 = value.ToUInt32();
-				return new Int32Value((int)num2);
+				return new Int32Value((int)value.ToUInt32());
 			}
 			return new Int64Value((long)value.ToUInt64());
 		}
@@ -360,9 +344,7 @@ public partial class BinaryOperations
 
 		override public bool ToBoolean()
 		{
-			UIntPtr what = Address;
-			UIntPtr uIntPtr = UIntPtr.Zero;
-			return what != uIntPtr;
+			return Address != UIntPtr.Zero;
 		}
 
 		override public sbyte ToSByte()
@@ -601,9 +583,7 @@ public partial class BinaryOperations
 		{
 			if (TargetType.IsValueType)
 			{
-				IntPtr ptr = Address;
-				Type structureType = TargetType;
-				return Marshal.PtrToStructure(ptr, structureType);
+				return Marshal.PtrToStructure(Address, TargetType);
 			}
 			throw new InvalidOperationException();
 		}
