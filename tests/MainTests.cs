@@ -20,7 +20,7 @@ public class MainTests
     }
 
     [Fact]
-    public void J1_FormBuildsItsNamedControlsAndRoundedRegion()
+    public void FormBuildsItsNamedControlsAndRoundedRegion()
     {
         using (Main form = new Main())
         {
@@ -35,7 +35,7 @@ public class MainTests
     }
 
     [Fact]
-    public void J2_MeterTickFillsBarsAndLabels()
+    public void MeterTickFillsBarsAndLabels()
     {
         using (Main form = new Main())
         {
@@ -47,7 +47,7 @@ public class MainTests
     }
 
     [Fact]
-    public void J3_FreeButtonListsTheRunningProcesses()
+    public void FreeButtonListsTheRunningProcesses()
     {
         using (Main form = new Main())
         {
@@ -57,7 +57,7 @@ public class MainTests
     }
 
     [Fact]
-    public void J4_AutoFreeBoxTurnsTheTimerOnAndOff()
+    public void AutoFreeBoxTurnsTheTimerOnAndOff()
     {
         using (Main form = new Main())
         {
@@ -72,7 +72,7 @@ public class MainTests
     }
 
     [Fact]
-    public void J5_WindowButtonsMinimiseAndClose()
+    public void WindowButtonsMinimiseAndClose()
     {
         Main form = new Main();
         Click(form, "button29");
@@ -82,7 +82,7 @@ public class MainTests
     }
 
     [Fact]
-    public unsafe void J7_PointerBoxesAndUnboxesToTheSameAddress()
+    public unsafe void PointerBoxesAndUnboxesToTheSameAddress()
     {
         int value = 7;
         object boxed = LicenseData.PointerConverter.BoxPointer(&value);
